@@ -84,10 +84,8 @@ namespace File_System_Explorer {
 
         public void ProcessVblocks(Byte[] buffer) {
             UInt32 numVblks = 0;
-            UInt32 vblksPerSector = 512 / LdmVmdb.SizeOfVblk;
-            UInt32 sectors = (UInt32) ( LdmVmdb.SequenceNumberOfLastVblk - 4 ) / vblksPerSector;
 
-            for (UInt64 i = 0; i < sectors; i++, numVblks++) {
+            for (UInt64 i = 0; i < (UInt64)buffer.Length / LdmVmdb.SizeOfVblk; i++, numVblks++) {
                 UInt32 diff = numVblks * LdmVmdb.SizeOfVblk;
                 VblkHeader h = new VblkHeader(buffer, numVblks * LdmVmdb.SizeOfVblk);
                 Byte[] headerData = new Byte[h.Length];
@@ -336,209 +334,6 @@ namespace File_System_Explorer {
         }
         
     }
-    public partial class VblkHeader {
-
-        [StructLayout(LayoutKind.Explicit, Size = 16)]
-        struct _VblkRecordHeader {
-            [FieldOffset(0)]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-            public byte[] VBLK_Magic;
-            [FieldOffset(4)]
-            public UInt32 VBLK_Group;
-            [FieldOffset(8)]
-            public UInt64 VBLK_Sequence;
-            [FieldOffset(16)]
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-            public byte[] VBLK_LastHeaderCopy;
-            [FieldOffset(20)]
-            public UInt16 VBLK_Length;
-            [FieldOffset(22)]
-            public UInt16 VBLK_Flags;
-        }
-
-        #region variables
-
-        private readonly UInt32 _magicNumber;
-        private readonly UInt32 _group;
-        private readonly UInt64 _sequence;
-        private readonly UInt32 _lastHeaderCopy;
-        private readonly UInt16 _length;
-        private readonly UInt16 _flags;
-
-        #endregion variables
-
-        #region accessors
-        
-        public UInt32 MagicNumber { get { return _magicNumber; } }
-        public UInt32 Group { get { return _group; } }
-        public UInt64 Sequence { get { return _sequence; } }
-        public UInt32 LastHeaderCopy { get { return _lastHeaderCopy; } }
-        public UInt16 Length { get { return _length; } }
-        public UInt16 Flags { get { return _flags; } }
-
-        #endregion accessors
-
-        public VblkHeader(Byte[] buffer, UInt32 offset) {
-            if ((Int64)offset + Marshal.SizeOf(typeof(_VblkRecordHeader)) > buffer.Length) {
-                throw new ArgumentOutOfRangeException("offset");
-            }
-            GCHandle h1 = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-            _VblkRecordHeader vblkRecord = (_VblkRecordHeader)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, (int)offset), typeof(_VblkRecordHeader));
-            h1.Free();
-
-            _magicNumber = BitConverter.ToUInt32(vblkRecord.VBLK_Magic, 0);
-            _group = Endian.ReverseUInt32(vblkRecord.VBLK_Group);
-            _sequence = Endian.ReverseUInt64(vblkRecord.VBLK_Sequence);
-            _lastHeaderCopy = BitConverter.ToUInt32(vblkRecord.VBLK_LastHeaderCopy, 0);
-            _length = Endian.ReverseUInt16(vblkRecord.VBLK_Length);
-            _flags = Endian.ReverseUInt16(vblkRecord.VBLK_Flags);
-        }
-    }
-
-    public class VblkDisk1 : IVBlock {
-
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkDisk1;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _name = "";
-        private readonly String _diskGroupId = "";
-        private readonly Byte _isPrimary;
-        private readonly Guid _guid;
-        private readonly Guid _dmGuid;
-
-
-
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String Name { get { return _name; } }
-        public String DiskGroupId { get { return _diskGroupId; } }
-        public Byte IsPrimaryDisk { get { return _isPrimary; } }
-        public Guid GUID { get { return _guid; } }
-        public Guid DiskManagerGuid { get { return _dmGuid; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-
-        #endregion
-
-        public VblkDisk1(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32) ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64) ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32) ms.Position - 1);
-                    _markerList.Add((UInt32) ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _name += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _diskGroupId += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    _isPrimary = (Byte)ms.ReadByte();
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    Byte[] data = new Byte[16];
-                    for (int i = 0; i < 16; i++) {
-                        data[i] = (Byte)ms.ReadByte();
-                    }
-                    _guid = new Guid(data);
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-
-                    Array.Clear(data, 0, 16);
-                    ms.Position += 4;
-                    for (int i = 0; i < 16; i++) {
-                        data[i] = (Byte)ms.ReadByte();
-                    }
-
-                    _dmGuid = new Guid(data);
-                    _markerList.Add((UInt32)ms.Position);
-                }
-
-
-            }
-            catch {}
-        }
-    }
-
-    public class VblkDisk2 : IVBlock {
-
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkDisk2;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _diskGroupId = "";
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String DiskGroupId { get { return _diskGroupId; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-
-        #endregion
-
-        public VblkDisk2(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32) ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64) ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32) ms.Position - 1);
-                    _markerList.Add((UInt32) ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _diskGroupId += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = 16;
-                    for (int i = 0; i < length; i++) {
-                        ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position);
-                }
-            }
-            catch { }
-        }
-    }
-
     public class VblkComponent : IVBlock {
         #region variables
 
@@ -676,320 +471,6 @@ namespace File_System_Explorer {
             _markerList.RemoveAt(_markerList.Count -1);
             }
             catch {            }
-        }
-    }
-
-    public class VblkDiskGroup1 : IVBlock {
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkDiskGroup1;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _name = "";
-        private readonly String _flags = "";
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String Name { get { return _name; } }
-        public String Flags { get { return _flags; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-
-        #endregion
-
-        public VblkDiskGroup1(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32) ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64) ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32) ms.Position - 1);
-                    _markerList.Add((UInt32) ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _name += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _flags += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position);
-                }
-            }
-            catch { }
-        }
-    }
-
-    public class VblkDiskGroup2 : IVBlock {
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkDiskGroup2;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _diskGroupGuid = "";
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String DiskGroupGuid { get { return _diskGroupGuid; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-        #endregion
-
-        public VblkDiskGroup2(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32) ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64) ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32) ms.Position - 1);
-                    _markerList.Add((UInt32) ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _diskGroupGuid += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = 16;
-                    for (int i = 0; i < length; i++) {
-                        ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position);
-                }
-            }
-            catch {
-            }
-        }
-    }
-
-    public class VblkPartition : IVBlock {
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkPartition;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _state = ""; 
-        private readonly String _name = "";
-        private readonly UInt32 _flags;
-        private readonly UInt64 _storageStart;
-        private readonly UInt64 _volumeOffset;
-        private readonly UInt64 _sizeInLogicalBlock;
-        private readonly UInt64 _parentId;
-        private readonly UInt64 _diskId;
-        private readonly Guid _partitionGUID;
-
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String State { get { return _state; } }
-        public String Name { get { return _name; } }
-        public UInt32 Flags { get { return _flags; } }
-        public UInt64 StorageStart { get { return _storageStart; } }
-        public UInt64 VolumeOffset { get { return _volumeOffset; } }
-        public UInt64 SizeInLogicalBlock { get { return _sizeInLogicalBlock; } }
-        public UInt64 ParentId { get { return _parentId; } }
-        public UInt64 DiskId { get { return _diskId; } }
-        public Guid PartitionGUID { get { return _partitionGUID; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-        #endregion
-
-        public VblkPartition(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32)ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64)ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _state += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _name += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = 4;
-                    for (int i = 0; i < length; i++) {
-                        _flags = (_flags * 256) + (UInt32)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _storageStart = (_storageStart * 256) + (UInt64)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _volumeOffset = (_volumeOffset * 256) + (UInt64)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _sizeInLogicalBlock = (_sizeInLogicalBlock * 256) + (UInt64)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _parentId = (_parentId * 256) + (UInt64)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _diskId = (_diskId * 256) + (UInt64)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    if ((h.Flags & 0x0020) != 0) {
-                        Byte[] guid = new Byte[16];
-                        for (int i = 0; i < 16; i++) {
-                            guid[i] = (Byte) ms.ReadByte();
-                        }
-
-                        _partitionGUID = new Guid(guid);
-                        _markerList.Add((UInt32)ms.Position - 1);
-                        _markerList.Add((UInt32)ms.Position);
-                    }
-                    _markerList.RemoveAt(_markerList.Count - 1);
-
-                }
-            }
-            catch {}
-        }
-    }
-
-    public class VblkVolume : IVBlock {
-        #region variables
-
-        private readonly VblkHeader _header;
-        private readonly VblkType _recordType = VblkType.VblkVolume;
-        private readonly List<UInt32> _markerList = new List<UInt32>();
-        private readonly UInt64 _objectId;
-        private readonly String _name = "";
-        private readonly String _state = "";
-        private readonly String _type = "";
-        private readonly Byte _volumeNumber;
-        private readonly Byte _mirrorNumber;
-
-        #endregion variables
-
-        #region accessors
-
-        public VblkHeader Header { get { return _header; } }
-        public VblkType RecordType { get { return _recordType; } }
-        public UInt64 ObjectId { get { return _objectId; } }
-        public String Name { get { return _name; } }
-        public String State { get { return _state; } }
-        public String Type { get { return _type; } }
-        public Byte VolumeNumber { get { return _volumeNumber; } }
-        public Byte MirrorNumber { get { return _mirrorNumber; } }
-        public List<UInt32> MarkerList { get { return _markerList; } }
-        #endregion
-
-        public VblkVolume(VblkHeader h, Byte[] headerData) {
-            try {
-                _header = h;
-                _recordType = h.RecordType;
-                using (MemoryStream ms = new MemoryStream(headerData)) {
-                    _markerList.Add((UInt32) ms.Position);
-                    int length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _objectId = (_objectId * 256) + (UInt64) ms.ReadByte();
-                    }
-                    _markerList.Add((UInt32) ms.Position - 1);
-                    _markerList.Add((UInt32) ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _name += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _state += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    length = ms.ReadByte();
-                    for (int i = 0; i < length; i++) {
-                        _type += (Char)ms.ReadByte();
-                    }
-
-                    _markerList.Add((UInt32)ms.Position - 1);
-                    _markerList.Add((UInt32)ms.Position);
-
-                    _volumeNumber = (Byte)ms.ReadByte();
-                    _mirrorNumber = (Byte)ms.ReadByte();
-
-                    _markerList.Add((UInt32)ms.Position);
-                }
-            }
-            catch {}
         }
     }
 
@@ -1371,37 +852,27 @@ namespace File_System_Explorer {
 
     }
 
-    public class Vmdb {
+    public class Vmdb : IVBlock {
         #region variables
 
         [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 80)]
         private struct _Vmdb {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] signature;
-            public int checkSum;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-            public byte[] padding;
+            public UInt32 VBLKSEQNUMTOP; //ByteSwaps
+            public UInt32 VBLKSIZE; //ByteSwaps
+            public UInt32 FIRSTVBLKOFFSET; //ByteSwaps
+            public UInt16 UpdateStatus;
             public UInt16 RevNum;
             public UInt16 RevNum2;
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 30)]
-            public byte[] unknown;
-            public UInt32 VBLKSIZE; //ByteSwaps
-            public UInt32 DATASIZE; //ByteSwaps
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
-            public byte[] unknown1;
-            public UInt64 VBLKSEQNUMTOP;
-            public UInt64 VBLKSEQNUMIL;
-            public UInt64 LastVBLKSEQ; //ONLY USED IN MLDR
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 16)]
-            public byte[] padding2;
         };
 
         private readonly UInt16 _versionHigh;
         private readonly UInt16 _versionLow;
         private readonly UInt32 _vblkSize;
-        private readonly UInt32 _vdatSize;
-        private readonly UInt64 _numberOfVblks;
-        private readonly UInt64 _sequenceNumberOfLastVblk;
+        private readonly UInt32 _firstVblkOffset;
+        private readonly UInt32 _sequenceNumberOfLastVblk;
+        private readonly VblkHeader _header;
 
         #endregion
 
@@ -1413,11 +884,11 @@ namespace File_System_Explorer {
 
         public UInt32 SizeOfVblk { get { return _vblkSize; } }
 
-        public UInt32 SizeOfVdat { get { return _vdatSize; } }
+        public UInt32 FirstVblkOffset { get { return _firstVblkOffset; } }
 
-        public UInt64 NumberOfVblks { get { return _numberOfVblks; } }
+        public UInt32 SequenceNumberOfLastVblk { get { return _sequenceNumberOfLastVblk; } }
 
-        public UInt64 SequenceNumberOfLastVblk { get { return _sequenceNumberOfLastVblk; } }
+        public VblkHeader Header { get { return _header; } }
 
         #endregion
 
@@ -1434,12 +905,11 @@ namespace File_System_Explorer {
             }
             
             if (signature == "VMDB") {
-                _versionHigh = mdb.RevNum;
-                _versionLow = mdb.RevNum2;
+                _versionHigh = Endian.ReverseUInt16(mdb.RevNum);
+                _versionLow = Endian.ReverseUInt16(mdb.RevNum2);
                 _vblkSize = Endian.ReverseUInt32(mdb.VBLKSIZE);
-                _vdatSize = Endian.ReverseUInt32(mdb.DATASIZE);
-                _sequenceNumberOfLastVblk = Endian.ReverseUInt64(mdb.VBLKSEQNUMTOP);
-                _numberOfVblks = Endian.ReverseUInt64(mdb.VBLKSEQNUMIL);
+                _firstVblkOffset = Endian.ReverseUInt32(mdb.FIRSTVBLKOFFSET);
+                _sequenceNumberOfLastVblk = Endian.ReverseUInt32(mdb.VBLKSEQNUMTOP);
             }
 
 

@@ -18,6 +18,8 @@ namespace Selrezo.Documents
         public String Model;
         public String SerialNumber;
         public Int64 Size;
+        // Size found by reading the device, where it differs from the reported Size
+        public Int64 ActualSize;
         public UInt32 BytesPerSector;
         // Number of partitions on the drive
         public int PartitonCount;

@@ -448,7 +448,7 @@ namespace File_System_Explorer.Core
                 List<DiskInfo> diskList = _activeDataProviderPlugin.GetPhysicalDisks();
                 foreach (DiskInfo di in diskList)
                 {
-                    AddToDebugTrace(di.Name + " reported size:    " + di.ReportedSize);
+                    AddToDebugTrace(di.Name + " reported size:    " + di.Size);
                     AddToDebugTrace(di.Name + " discovered size: " + di.ActualSize);
 
                     // strip the \\.\ device prefix from the name
@@ -569,11 +569,11 @@ namespace File_System_Explorer.Core
 
             switch (pa.PartitionType)
             {
-                case PartitionType.PART_TYPE_GPT:
+                case PartitionType.GptProtective:
                     ProcessGpt(pa);
                     break;
 
-                case PartitionType.PART_TYPE_LDM:
+                case PartitionType.WindowsDynamicVolume:
                     ProcessDynamicVolume(pa);
                     break;
             }
@@ -606,7 +606,7 @@ namespace File_System_Explorer.Core
             partition.StartSector = 6;
             partition.SectorCount = 1;
             partition.Offset = 0;
-            partition.PartitionType = PartitionType.PART_TYPE_LDM;
+            partition.PartitionType = PartitionType.WindowsDynamicVolume;
             _exploration.NewArtifact(partition);
 
             // read the table of contents
@@ -625,7 +625,7 @@ namespace File_System_Explorer.Core
             partition.StartSector = start;
             partition.SectorCount = 1;
             partition.Offset = 0;
-            partition.PartitionType = PartitionType.PART_TYPE_LDM;
+            partition.PartitionType = PartitionType.WindowsDynamicVolume;
             _exploration.NewArtifact(partition);
 
             // assume that the config section is the next thing we want to interogate
@@ -643,7 +643,7 @@ namespace File_System_Explorer.Core
             partition.StartSector = start;
             partition.SectorCount = 1;
             partition.Offset = 0;
-            partition.PartitionType = PartitionType.PART_TYPE_LDM;
+            partition.PartitionType = PartitionType.WindowsDynamicVolume;
             _exploration.NewArtifact(partition);
 
             // next we look at all the vblocks in the data area
@@ -684,7 +684,7 @@ namespace File_System_Explorer.Core
                 partition.SectorCount = 1;
                 partition.Offset = vboffset;
                 partition.ArtifactSize = ldm.LdmVmdb.SizeOfVblk;
-                partition.PartitionType = PartitionType.PART_TYPE_LDM;
+                partition.PartitionType = PartitionType.WindowsDynamicVolume;
                 _exploration.NewArtifact(partition);
             }
         }
@@ -707,7 +707,7 @@ namespace File_System_Explorer.Core
 
             // we know how big the GPT array is. go out past the header and pull in the array
             ulong arrayBytes = (ulong)gtable.EntrySize * (ulong)gtable.NumberOfEntries;
-            ulong diskBytes = Math.Max(Convert.ToUInt64(di.ReportedSize), Convert.ToUInt64(di.ActualSize));
+            ulong diskBytes = Math.Max(Convert.ToUInt64(di.Size), Convert.ToUInt64(di.ActualSize));
             if (arrayBytes > diskBytes)
                 return;
             ulong arraySectors = arrayBytes / (uint)di.BytesPerSector;
@@ -765,7 +765,7 @@ namespace File_System_Explorer.Core
 
             foreach (PartitionRecord item in pt.PartitionRecordList)
             {
-                if (item.FileSystem != PartitionType.PART_TYPE_UNUSED)
+                if (item.FileSystem != PartitionType.Unknown)
                 {
                     PartitionArtifact pa = new PartitionArtifact();
                     pa.Parent = da;
@@ -817,7 +817,7 @@ namespace File_System_Explorer.Core
                     return;
                 }
 
-                if (pa.PartitionType == PartitionType.PART_TYPE_LDM)
+                if (pa.PartitionType == PartitionType.WindowsDynamicVolume)
                 {
                     switch (pa.Name)
                     {

@@ -3,7 +3,6 @@ using Selrezo.Documents;
 using Selrezo.Preferences;
 using MongoDB.Bson;
 using MongoDB.Driver;
-using MongoDB.Driver.Builders;
 using MongoDB.Driver.Linq;
 using System;
 using System.Diagnostics;
