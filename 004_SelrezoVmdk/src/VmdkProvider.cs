@@ -148,6 +148,7 @@ namespace Selrezo.Vmdk
 
             di.Name = this.ImageName;
             di.BytesPerSector = (uint)_targetDisk.Geometry.BytesPerSector;
+            di.Size = _targetDisk.Capacity;
             am.Add(di);
 
             return am;
