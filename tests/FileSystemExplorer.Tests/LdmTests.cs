@@ -121,6 +121,11 @@ namespace FileSystemExplorer.Tests
             ViewModelLocator locator = new ViewModelLocator();
             Exploration exploration = ((EngineViewModel)locator.engineViewModel).Exploration;
 
+            // the TOCBLOCK's panel marks the config start where TocBlock reads it (LdmDisk puts it at 46)
+            locator.Engine.HelperFactory(new PartitionArtifact { Name = "TOCBLOCK", VBlockItem = ldm.LdmTocBlock, PartitionType = PartitionType.WindowsDynamicVolume });
+            HelperItem configStart = exploration.HelperItems.Single(i => i.Name == "Start" && i.Parent.Name == "Config Region");
+            Assert.Equal(new ulong?[] { 46, 53 }, new[] { configStart.HighlightStart, configStart.HighlightEnd });
+
             Dictionary<VblkType, string[]> fields = new Dictionary<VblkType, string[]>
             {
                 { VblkType.VblkDiskGroup1, new[] { "Object Id", "Name", "Guid", "Commit Transaction Id", "Number of Configs", "Number of Logs", "Minors" } },

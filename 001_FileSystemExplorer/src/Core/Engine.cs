@@ -1223,15 +1223,15 @@ namespace File_System_Explorer.Core
             HelperItem log = AddItem("Log Region", root, 70, 103);
 
             AddItem("Name", config, 36, 43);
-            AddItem("Flags", config, 44, 47);
-            AddItem("Start", config, 48, 55);
-            AddItem("Size", config, 56, 63);
+            AddItem("Flags", config, 44, 45);
+            AddItem("Start", config, 46, 53);
+            AddItem("Size", config, 54, 61);
             AddItem("Copy Number", config, 64, 65);
 
             AddItem("Name", log, 70, 77);
-            AddItem("Flags", log, 78, 81);
-            AddItem("Start", log, 82, 89);
-            AddItem("Size", log, 90, 97);
+            AddItem("Flags", log, 78, 79);
+            AddItem("Start", log, 80, 87);
+            AddItem("Size", log, 88, 95);
             AddItem("Copy Number", log, 98, 99);
         }
 
