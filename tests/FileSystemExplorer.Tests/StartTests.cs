@@ -2,6 +2,10 @@ using System.Linq;
 using File_System_Explorer.ViewModels;
 using Xunit;
 
+// Each test class that starts an Engine saves the user settings on a first start; the program
+// starts one Engine, so the tests do not start theirs at the same time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace FileSystemExplorer.Tests
 {
     public class StartTests
