@@ -2,11 +2,12 @@ namespace File_System_Explorer
 {
     /// <summary>
     /// Record type byte of a VBLK (offset 0x13 of its header). The names are what the helper
-    /// panels match; TocBlock marks the LDM headers that are not VBLKs.
+    /// panels match; TocBlock and PrivHead mark the LDM headers that are not VBLKs.
     /// </summary>
     public enum VblkType : byte
     {
         TocBlock = 0x00,
+        PrivHead = 0x01,
         VblkComponent = 0x32,
         VblkPartition = 0x33,
         /// <summary>Disk, GUID stored as text.</summary>

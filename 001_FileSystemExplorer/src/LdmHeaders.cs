@@ -231,7 +231,7 @@ namespace File_System_Explorer {
         private readonly String _signature;
         private readonly  VblkHeader _header;
 
-        private readonly VblkType _recordType = VblkType.TocBlock;
+        private readonly VblkType _recordType = VblkType.PrivHead;
 
         private readonly List<UInt32> _markerList = new List<UInt32>();
 
@@ -627,8 +627,7 @@ namespace File_System_Explorer {
             while (offset + 128 <= (UInt64)Buffer.Length) {
                 GptPartitionRecord p = new GptPartitionRecord(Buffer, (UInt32)offset);
                 String type = guidmap.FromGuid(p.PartitionTypeGuid);
-                if (type == "Unused Entry") break;
-                _partitionRecordList.Add(p);
+                if (type != "Unused Entry") _partitionRecordList.Add(p);
                 if (_entrySize == 0) break;
                 offset += _entrySize;
             }

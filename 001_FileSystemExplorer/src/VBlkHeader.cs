@@ -142,6 +142,7 @@ namespace File_System_Explorer
                 _flags = Header.flags;
                 _type = Header.type;
                 _length = Endian.ReverseUInt32(Header.length);
+                _otherData = Header.otherData;
             }
 
         }

@@ -43,7 +43,9 @@ namespace Selrezo.Vmdk
                 }
 
                 // The image is opened with read access only, so sector reads cannot alter the
-                // evidence file.
+                // evidence file. An image already open is closed first.
+                if (_targetDisk != null)
+                    _targetDisk.Dispose();
                 _targetDisk = new DiscUtils.Vmdk.Disk(targetDisk, FileAccess.Read);
                 _imageName = imgFile.Name;
                 _fullImagePath = targetDisk;

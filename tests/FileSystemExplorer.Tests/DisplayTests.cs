@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using DataProviderPluginContract;
+using File_System_Explorer.Core;
 using File_System_Explorer.Models;
 using File_System_Explorer.ViewModels;
 using Selrezo.Documents;
@@ -63,6 +66,21 @@ namespace FileSystemExplorer.Tests
         }
 
         [Fact]
+        public void DiskWhoseSectorCannotBeReadShowsNoBytesAndOnlyTheTableRoot()
+        {
+            // the provider active as ProcessNewProvider makes it; with no image it reads no disk
+            IDataProviderPlugin vmdk = _locator.Engine.Plugins["VMWare VMDK"];
+            typeof(Engine).GetField("_activeDataProviderPlugin", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_locator.Engine, vmdk);
+            DiskArtifact disk = new DiskArtifact { Name = "gone.vmdk", Enumerated = true, DiskInformation = new DiskInfo { Name = "gone.vmdk", BytesPerSector = 512 } };
+
+            _locator.Engine.Display(disk);
+
+            Assert.Null(((HexViewModel)_locator.hexViewModel).HexData.HexBuffer);
+            Assert.Equal("Boot Record", Tree.Exploration.HelperTitle);
+            Assert.Equal(new[] { "PARTITION TABLE" }, Tree.Exploration.HelperItems.Select(i => i.Name));
+        }
+
+        [Fact]
         public void HexPanelShowsTheDumpAndHighlightsTheSelectedHelperItem()
         {
             byte[] sector = new byte[512];
@@ -82,6 +100,11 @@ namespace FileSystemExplorer.Tests
             string shown = hex.Text.Substring(hex.HighlightTextStart, hex.HighlightTextLength);
             Assert.StartsWith("80 00", shown);
             Assert.EndsWith("00 AB", shown);
+
+            // each highlight changes the observable the view follows, whatever its start
+            int change = hex.HexData.TestChange;
+            hex.HexData.AddHighlight(new Highlight { startByte = change, endByte = change });
+            Assert.NotEqual(change, hex.HexData.TestChange);
         }
     }
 }

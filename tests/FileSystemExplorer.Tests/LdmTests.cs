@@ -70,6 +70,7 @@ namespace FileSystemExplorer.Tests
             LogicalDiskManager ldm = Read(out vfirst);
 
             Assert.Equal("PRIVHEAD", ldm.PrivateHeader.Signature);
+            Assert.Equal(VblkType.PrivHead, ldm.PrivateHeader.RecordType);
             Assert.Equal("TestDg0", ldm.PrivateHeader.DiskGroupName);
             Assert.Equal(63UL, ldm.PrivateHeader.PublicRegionStart);
             Assert.Equal("config", ldm.LdmTocBlock.ConfigName);
@@ -84,6 +85,8 @@ namespace FileSystemExplorer.Tests
             Assert.Equal(new[] { "VblkDiskGroup1", "VblkDisk1", "VblkVolume", "VblkComponent", "VblkPartition" },
                 ldm.BlockList.Select(b => b.Header.RecordType.ToString()));
             Assert.Equal(new uint[] { 0, 128, 256, 384, 640 }, ldm.BlockList.Select(b => b.Header.Offset));
+            // the byte after the header, the Object Id's length
+            Assert.Equal(new byte[] { 1, 1, 1, 1, 1 }, ldm.BlockList.Select(b => b.Header.OtherData));
 
             VblkDiskGroup1 diskGroup = (VblkDiskGroup1)ldm.BlockList[0];
             Assert.Equal("TestDg0", diskGroup.Name);

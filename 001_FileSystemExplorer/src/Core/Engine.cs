@@ -226,9 +226,10 @@ namespace File_System_Explorer.Core
                         this.Plugins.Add(p.Name, p);
                 }
             }
-            catch
+            catch (Exception e)
             {
-                return false;
+                // the providers found before the failure stay; the cause goes to the debug trace
+                AddToDebugTrace("Error loading data providers: " + e.Message);
             }
 
             if (this.Plugins.Count > 0)
@@ -364,6 +365,9 @@ namespace File_System_Explorer.Core
                         nameList.Add(er.Name);
                     }
                 }
+
+                // the dialog's Closing handler enumerates; a flag left by an earlier exploration must not
+                _activeExplorationHasChanged = false;
 
                 ExplorationNameDialog end = new ExplorationNameDialog(nameList);
                 end.Show();
@@ -736,7 +740,8 @@ namespace File_System_Explorer.Core
                 partition.Expanded = true;
                 _exploration.NewArtifact(partition);
 
-                index++;
+                // entries up to this one, unused slots before it included
+                index = item.Offset / gtable.EntrySize + 1;
             }
 
             // figure out how many sectors the GPT table takes up
@@ -1246,6 +1251,8 @@ namespace File_System_Explorer.Core
             _exploration.NewHelper(root);
 
             byte[] data = _activeDataProviderPlugin.ReadSector(da.DiskInformation, 0, 1);
+            if (data == null)
+                return;
 
             for ( uint i=0; i<4; i++ )
             {

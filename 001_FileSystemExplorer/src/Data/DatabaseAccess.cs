@@ -97,9 +97,9 @@ namespace File_System_Explorer.Data
 
                 if ( prefs != null )
                 {
-                    // The port is overwritten with a fixed value on every start, whatever was
-                    // stored before.
-                    prefs.databasePort = 111;
+                    // A document with no port yet gets the default port; a stored port stays.
+                    if ( prefs.databasePort == 0 )
+                        prefs.databasePort = 111;
                     _database.WritePreferences( prefs );
                 }
 

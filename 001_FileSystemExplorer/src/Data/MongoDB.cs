@@ -147,8 +147,8 @@ namespace File_System_Explorer.Data
                 var mongodbLocationInfo = new DirectoryInfo( mongodbLocation );
                 var databaseLocationInfo = new DirectoryInfo( databaseLocation );
 
-                // If either folder or mongod.exe is missing, nothing is started, yet control still
-                // falls through and marks the provider active.
+                // If either folder or mongod.exe is missing, nothing is started and the provider
+                // stays inactive.
                 if ( mongodbLocationInfo.Exists && databaseLocationInfo.Exists )
                 {
                     var mongodInfo = new FileInfo( mongodbLocation + @"mongod.exe" );
@@ -171,9 +171,18 @@ namespace File_System_Explorer.Data
                             var client = new MongoClient( connectionString );
                             _server = client.GetServer();
                             _server.Connect();
+                            _isActive = true;
                         }
                         catch
                         {
+                            // a server that was launched but cannot be reached is not left running
+                            if ( _mongo != null )
+                            {
+                                if ( !_mongo.HasExited )
+                                    _mongo.Kill();
+                                _mongo.Dispose();
+                                _mongo = null;
+                            }
                             return false;
                         }
                     }
@@ -184,10 +193,8 @@ namespace File_System_Explorer.Data
                 return false;
             }
 
-            // This is reached whenever no exception occurred, including when nothing was launched.
-            _isActive = true;
-
-            return true;
+            // Active only when the server was launched and connected.
+            return _isActive;
         }
 
         // ==========================
@@ -268,12 +275,13 @@ namespace File_System_Explorer.Data
                 var prefCollection = prefDb.GetCollection<FsxPreferences>( "preferences" );
                 var count = prefCollection.AsQueryable().Count();
 
-                // On an empty collection only databaseLocation is copied from the argument; the
-                // other fields of prefs are not stored.
+                // On an empty collection a new document with the fields of prefs is stored.
                 if ( count == 0 )
                 {
                     fsxPrefs = new FsxPreferences();
                     fsxPrefs.databaseLocation = prefs.databaseLocation;
+                    fsxPrefs.explorationFolder = prefs.explorationFolder;
+                    fsxPrefs.databasePort = prefs.databasePort;
                     prefCollection.Insert( fsxPrefs );
                 }
                 else
@@ -484,6 +492,10 @@ namespace File_System_Explorer.Data
             {
                 // Remove the named exploration database
                 var oxford = explorationName.Replace( ' ', '_' );
+                // The program's own database and the server's system databases are not an
+                // exploration's to drop.
+                if ( oxford == "fsx" || oxford == "admin" || oxford == "local" || oxford == "config" )
+                    return false;
                 // This drops the whole per-exploration database, removing its artifacts and disks
                 // together.
                 _server.DropDatabase( oxford );

@@ -11,8 +11,8 @@ namespace File_System_Explorer.Dialogs
     public partial class DataProviderDialog : Window
     {
         /// <summary>
-        /// Callers read this after the dialog closes. Closing the window with the title bar button
-        /// sets neither value, so it stays at its default of false.
+        /// Callers read this after the dialog closes. It is true until OK or a double-click on a
+        /// provider, so closing the window with the title bar button cancels.
         /// </summary>
         public Boolean Canceled { get; set; }
 
@@ -25,6 +25,7 @@ namespace File_System_Explorer.Dialogs
         public DataProviderDialog( List<string> providers )
         {
             InitializeComponent();
+            Canceled = true;
 
             // Text will show above the path and below the title
             TitleText = "Select Your New Data Provider";

@@ -27,6 +27,9 @@ namespace File_System_Explorer.Dialogs
 
             overwriteExisting = false;
 
+            // closing the window with the title bar button cancels; only OK clears this
+            canceled = true;
+
             foreach ( var e in existingExplorations )
             {
                 _existingExplorations.Add( e );

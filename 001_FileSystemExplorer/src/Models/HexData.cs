@@ -132,8 +132,8 @@ namespace File_System_Explorer.Models
             {
                 HighlightList.Add( hl );
 
-                // reflect the change in the view
-                TestChange = (int) hl.startByte;
+                // reflect the change in the view; a new value each time, so the observable changes
+                TestChange = TestChange + 1;
             }
         }
     }
