@@ -494,7 +494,9 @@ namespace File_System_Explorer.Core
                 {
                     // Open document
                     string filename = dlg.FileName;
-                    _activeDataProviderPlugin.Load(filename);
+                    // an image the plug-in cannot read gives no disks to list
+                    if (!_activeDataProviderPlugin.Load(filename))
+                        return;
 
                     RootArtifact ra = new RootArtifact();
                     ra.Name = _activeDataProviderPlugin.Name;
