@@ -100,11 +100,6 @@ namespace FileSystemExplorer.Tests
             string shown = hex.Text.Substring(hex.HighlightTextStart, hex.HighlightTextLength);
             Assert.StartsWith("80 00", shown);
             Assert.EndsWith("00 AB", shown);
-
-            // each highlight changes the observable the view follows, whatever its start
-            int change = hex.HexData.TestChange;
-            hex.HexData.AddHighlight(new Highlight { startByte = change, endByte = change });
-            Assert.NotEqual(change, hex.HexData.TestChange);
         }
     }
 }

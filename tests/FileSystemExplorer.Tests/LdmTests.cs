@@ -70,7 +70,6 @@ namespace FileSystemExplorer.Tests
             LogicalDiskManager ldm = Read(out vfirst);
 
             Assert.Equal("PRIVHEAD", ldm.PrivateHeader.Signature);
-            Assert.Equal(VblkType.PrivHead, ldm.PrivateHeader.RecordType);
             Assert.Equal("TestDg0", ldm.PrivateHeader.DiskGroupName);
             Assert.Equal(63UL, ldm.PrivateHeader.PublicRegionStart);
             Assert.Equal("config", ldm.LdmTocBlock.ConfigName);

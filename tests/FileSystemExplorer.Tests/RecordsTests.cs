@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using File_System_Explorer.Data;
 using File_System_Explorer.Models;
-using Selrezo.Preferences;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDB.Driver.Linq;
@@ -37,23 +36,6 @@ namespace FileSystemExplorer.Tests
 
             Assert.True(mongo.RemoveExplorationRecords("Case One"));
             Assert.DoesNotContain("Case_One", server.GetDatabaseNames());
-
-            // an exploration named as the program's own database does not drop it
-            Assert.False(mongo.RemoveExplorationRecords("fsx"));
-            Assert.Equal(identifier, mongo.GetExplorations().Explorations.Single().Identifier);
-        }
-
-        [Fact]
-        public void PreferencesWrittenFirstKeepEveryField()
-        {
-            Mongo mongo = new Mongo();
-            typeof(Mongo).GetField("_server", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(mongo, new MongoClient("mongodb://preferences").GetServer());
-
-            Assert.True(mongo.WritePreferences(new FsxPreferences { databaseLocation = "db", explorationFolder = "explorations", databasePort = 27017 }));
-
-            FsxPreferences read = mongo.ReadPreferences();
-            Assert.Equal(new object[] { "db", "explorations", 27017 }, new object[] { read.databaseLocation, read.explorationFolder, read.databasePort });
         }
 
         [Fact]

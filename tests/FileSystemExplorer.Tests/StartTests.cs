@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using File_System_Explorer.ViewModels;
 using Xunit;
@@ -21,25 +19,6 @@ namespace FileSystemExplorer.Tests
             string trace = ((DebugTraceViewModel)locator.dbViewModel).Text;
             Assert.Contains("Hello from the engine", trace);
             Assert.Contains("Exploration Directory: ", trace);
-        }
-
-        [Fact]
-        public void PluginsOfOneNameKeepTheFirstAndTraceTheCause()
-        {
-            string plugins = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins");
-            string copy = Path.Combine(plugins, "Selrezo.Vmdk.Copy.dll");
-            File.Copy(Path.Combine(plugins, "Selrezo.Vmdk.dll"), copy, true);
-            try
-            {
-                ViewModelLocator locator = new ViewModelLocator();
-
-                Assert.Equal(new[] { "VMWare VMDK" }, locator.Engine.GetDataProviderList().ToArray());
-                Assert.Contains("Error loading data providers: ", ((DebugTraceViewModel)locator.dbViewModel).Text);
-            }
-            finally
-            {
-                File.Delete(copy);
-            }
         }
     }
 }

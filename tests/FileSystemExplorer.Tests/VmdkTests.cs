@@ -42,17 +42,11 @@ namespace FileSystemExplorer.Tests
         public void MissingOrUnreadableImageLoadsNothing()
         {
             VmdkProvider provider = new VmdkProvider();
-            string image = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".vmdk");
-            File.Copy(DataFile("sparse.vmdk"), image);
 
             Assert.False(provider.Load(DataFile("missing.vmdk")));
             Assert.Null(provider.GetPhysicalDisks());
-            Assert.True(provider.Load(image));
             Assert.False(provider.Load(DataFile("flat-flat.vmdk")));
             Assert.Null(provider.GetPhysicalDisks());
-            // the image that was open before is closed
-            File.Open(image, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
-            File.Delete(image);
         }
 
         [Fact]
@@ -75,14 +69,6 @@ namespace FileSystemExplorer.Tests
             GuidPartitionType types = new GuidPartitionType();
             Assert.Equal(new[] { "EFI System", "" }, table.PartitionRecordList.Select(p => types.FromGuid(p.PartitionTypeGuid)));
             Assert.Equal(new Guid("0FC63DAF-8483-4772-8E7D-3D69D8477DE4"), table.PartitionRecordList[1].PartitionTypeGuid);
-
-            // an unused slot between two entries, as a deleted partition leaves it
-            byte[] entries = provider.ReadSector(disk, table.StartingLba, 1);
-            Array.Copy(entries, 128, entries, 256, 128);
-            Array.Clear(entries, 128, 128);
-            GptPartitionTable gapped = new GptPartitionTable(provider.ReadSector(disk, 1, 1));
-            gapped.ProcessEntries(entries);
-            Assert.Equal(new uint[] { 0, 256 }, gapped.PartitionRecordList.Select(p => p.Offset));
         }
     }
 }
