@@ -74,12 +74,13 @@ namespace File_System_Explorer.Data
                     _database.StartRemoteDatabase( "hello" );
                 }
             }
-            catch ( Exception )
-            {                              
+            catch ( Exception e )
+            {
+                // the cause goes to the trace
+                System.Diagnostics.Trace.WriteLine( "Error starting the database: " + e.Message );
             }
 
-            // Any exception from starting is swallowed above, so IsActive is the only signal that
-            // the start succeeded.
+            // IsActive is the only signal that the start succeeded.
             IsActive = _database.IsActive;         
         }
 
