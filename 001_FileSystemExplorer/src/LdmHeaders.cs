@@ -197,7 +197,7 @@ namespace File_System_Explorer {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] diskSignature;
             Guid diskSetGuid;
-            Guid diskSetGuidDupicate;
+            Guid diskSetGuidDuplicate;
         }
 
 
@@ -347,7 +347,7 @@ namespace File_System_Explorer {
         private readonly UInt64 _numberOfPartitions;
         private readonly UInt64 _commitTransactionId;
         private readonly UInt64 _volumeId;
-        private readonly UInt64 _logsd;
+        private readonly UInt64 _logsId;
         private readonly UInt64 _stripeSizeLba;
         private readonly UInt64 _numberOfColumns;
         private readonly List<UInt32> _markerList = new List<UInt32>();
@@ -365,7 +365,7 @@ namespace File_System_Explorer {
         public UInt64 NumberOfPartitions { get { return _numberOfPartitions; } }
         public UInt64 CommitTransactionId { get { return _commitTransactionId; } }
         public UInt64 VolumeId { get { return _volumeId; } }
-        public UInt64 Logsd { get { return _logsd; } }
+        public UInt64 LogsId { get { return _logsId; } }
         public UInt64 StripeSizeLba { get { return _stripeSizeLba; } }
         public UInt64 NumberOfColumns { get { return _numberOfColumns; } }
         public List<UInt32> MarkerList { get { return _markerList; } }
@@ -444,7 +444,7 @@ namespace File_System_Explorer {
 
                     length = ms.ReadByte();
                     for (int i = 0; i < length; i++) {
-                        _logsd = (_logsd * 256) + (UInt32)ms.ReadByte();
+                        _logsId = (_logsId * 256) + (UInt32)ms.ReadByte();
                     }
 
                     _markerList.Add((UInt32)ms.Position - 1);

@@ -145,15 +145,15 @@ namespace Selrezo.Vmdk
                 return null;
             }
 
-            List<DiskInfo> am = new List<DiskInfo>();
+            List<DiskInfo> disks = new List<DiskInfo>();
             DiskInfo di = new DiskInfo();
 
             di.Name = this.ImageName;
             di.BytesPerSector = (uint)_targetDisk.Geometry.BytesPerSector;
             di.Size = _targetDisk.Capacity;
-            am.Add(di);
+            disks.Add(di);
 
-            return am;
+            return disks;
         }
 
         /// <summary>

@@ -835,7 +835,7 @@ namespace File_System_Explorer.Core
 
                         case "TOCBLOCK":
                             _exploration.HelperTitle = "Windows Dynamic Volume - Toc Block";
-                            AddTocBLock(pa);
+                            AddTocBlock(pa);
                             break;
 
                         case "VMDB":
@@ -1218,7 +1218,7 @@ namespace File_System_Explorer.Core
             AddItem("Disk Set Guid Duplicate", root, 375, 391);
         }
 
-        private void AddTocBLock(PartitionArtifact pa)
+        private void AddTocBlock(PartitionArtifact pa)
         {
             HelperItem root = AddItem(
                 "TOCBLOCK (Note: Data is Big Endian)", null, 0, 103, true);

@@ -469,12 +469,12 @@ namespace File_System_Explorer.Data
 
                 // Spaces become underscores to form the database name, e.g. "Case One" becomes
                 // "Case_One". The same mapping is used for removal and lookup.
-                var fox = name.Replace( ' ', '_' );
+                var databaseName = name.Replace( ' ', '_' );
 
                 // Silent test connection
                 _server.GetDatabaseNames();
 
-                var newExplorationDb = _server.GetDatabase( fox );
+                var newExplorationDb = _server.GetDatabase( databaseName );
                 var expCollection = newExplorationDb.GetCollection<MongoArtifact>( "artifact" );
                 expCollection.Save( ma );
 
@@ -491,14 +491,14 @@ namespace File_System_Explorer.Data
             try
             {
                 // Remove the named exploration database
-                var oxford = explorationName.Replace( ' ', '_' );
+                var databaseName = explorationName.Replace( ' ', '_' );
                 // The program's own database and the server's system databases are not an
                 // exploration's to drop.
-                if ( oxford == "fsx" || oxford == "admin" || oxford == "local" || oxford == "config" )
+                if ( databaseName == "fsx" || databaseName == "admin" || databaseName == "local" || databaseName == "config" )
                     return false;
                 // This drops the whole per-exploration database, removing its artifacts and disks
                 // together.
-                _server.DropDatabase( oxford );
+                _server.DropDatabase( databaseName );
                 return true;
             }
             catch
@@ -515,12 +515,12 @@ namespace File_System_Explorer.Data
             try
             {
                 // New database per exploration
-                var oxford = ExplorationId.Replace( ' ', '_' );
+                var databaseName = ExplorationId.Replace( ' ', '_' );
 
                 // Silent test connection
                 _server.GetDatabaseNames();
 
-                var db = _server.GetDatabase( oxford );
+                var db = _server.GetDatabase( databaseName );
                 var diskCollection = db.GetCollection<MongoDisk>( "disk" );
 
                 // First throws when no disk matches; the catch turns that into null.
