@@ -134,7 +134,7 @@ namespace File_System_Explorer.Core
                 {
                     data = _activeDataProviderPlugin.ReadSector(di, pa.StartSector, (uint)pa.SectorCount);
                     _exploration.StartSector = pa.StartSector;
-                    _exploration.SectorCount = (ulong)((uint)pa.SectorCount);
+                    _exploration.SectorCount = (uint)pa.SectorCount;
                 }
                 _exploration.ActiveDisk = da.Name;
             }
@@ -222,7 +222,7 @@ namespace File_System_Explorer.Core
                     GenericPluginLoader<IDataProviderPlugin>.LoadPlugins("Plugins");
                 foreach (IDataProviderPlugin p in plugins)
                 {
-                    if (p.needsAdmin == false || (p.needsAdmin == true && IsAdministrator()))
+                    if (!p.needsAdmin || IsAdministrator())
                         this.Plugins.Add(p.Name, p);
                 }
             }
@@ -655,8 +655,8 @@ namespace File_System_Explorer.Core
             // next we look at all the vblocks in the data area
             // NOTE: this assumes vblocks are written sequentially and that there is no break
 
-            ulong vfirst = start + ldm.LdmVmdb.FirstVblkOffset / (ulong)di.BytesPerSector;
-            uint numvs = (ldm.LdmVmdb.SequenceNumberOfLastVblk - 4) / ((uint)di.BytesPerSector / ldm.LdmVmdb.SizeOfVblk);
+            ulong vfirst = start + ldm.LdmVmdb.FirstVblkOffset / di.BytesPerSector;
+            uint numvs = (ldm.LdmVmdb.SequenceNumberOfLastVblk - 4) / (di.BytesPerSector / ldm.LdmVmdb.SizeOfVblk);
             data = _activeDataProviderPlugin.ReadSector(di, vfirst, numvs);
             if (data == null)
                 return;
@@ -666,8 +666,8 @@ namespace File_System_Explorer.Core
             foreach (IVBlock ivb in ldm.BlockList)
             {
                 uint vbblock = ivb.Header.Offset;
-                uint vbsector = vbblock / (uint)di.BytesPerSector;
-                uint vboffset = vbblock % (uint)di.BytesPerSector;
+                uint vbsector = vbblock / di.BytesPerSector;
+                uint vboffset = vbblock % di.BytesPerSector;
 
                 partition = new PartitionArtifact();
                 partition.VBlockItem = ivb;
@@ -712,11 +712,11 @@ namespace File_System_Explorer.Core
             GptPartitionTable gtable = new GptPartitionTable(data);
 
             // we know how big the GPT array is. go out past the header and pull in the array
-            ulong arrayBytes = (ulong)gtable.EntrySize * (ulong)gtable.NumberOfEntries;
+            ulong arrayBytes = (ulong)gtable.EntrySize * gtable.NumberOfEntries;
             ulong diskBytes = Math.Max(Convert.ToUInt64(di.Size), Convert.ToUInt64(di.ActualSize));
             if (arrayBytes > diskBytes)
                 return;
-            ulong arraySectors = arrayBytes / (uint)di.BytesPerSector;
+            ulong arraySectors = arrayBytes / di.BytesPerSector;
             if (arraySectors > uint.MaxValue)
                 return;
             uint numSectorsCount = (uint)arraySectors;
@@ -732,8 +732,8 @@ namespace File_System_Explorer.Core
                 PartitionArtifact partition = new PartitionArtifact();
                 partition.Parent = pa;
                 partition.Name = item.Name;
-                partition.StartSector = pa.PartitionStartSector + item.Offset / (uint)di.BytesPerSector;
-                partition.Offset = item.Offset % (uint)di.BytesPerSector;
+                partition.StartSector = pa.PartitionStartSector + item.Offset / di.BytesPerSector;
+                partition.Offset = item.Offset % di.BytesPerSector;
                 partition.PartitionStartSector = item.FirstLba;
                 partition.PartitionSectorCount = item.LastLba - item.FirstLba;
                 partition.PartitionTypeGuid = item.PartitionTypeGuid;
@@ -747,8 +747,8 @@ namespace File_System_Explorer.Core
             }
 
             // figure out how many sectors the GPT table takes up
-            ulong s = (uint)((uint)gtable.EntrySize * index) / (uint)di.BytesPerSector;
-            if (((uint)((uint)gtable.EntrySize * index) % (uint)di.BytesPerSector) != 0)
+            ulong s = gtable.EntrySize * index / di.BytesPerSector;
+            if (gtable.EntrySize * index % di.BytesPerSector != 0)
                 s += 1;
             pa.StartSector = pa.PartitionStartSector;
             pa.SectorCount = s + 1;
@@ -781,7 +781,7 @@ namespace File_System_Explorer.Core
                     pa.Offset = item.Offset;
                     pa.Name = item.FileSystem.ToString();
                     pa.PartitionType = item.FileSystem;
-                    pa.Bootable = (item.BootIndicator == 0x80) ? true : false;
+                    pa.Bootable = item.BootIndicator == 0x80;
                     pa.PartitionStartSector = item.StartSector;
                     pa.PartitionSectorCount = item.SectorCount;
                     pa.Expanded = true;
@@ -1367,7 +1367,7 @@ namespace File_System_Explorer.Core
             int i = 0;
             foreach (PartitionArtifact item in myPartitions)
             {
-                ulong p = item.StartSector * (uint)di.BytesPerSector + item.Offset;
+                ulong p = item.StartSector * di.BytesPerSector + item.Offset;
 
                 HelperItem node = AddItem("Partiton " + ++i, root, p, p + 128 - 1);
                 AddItem("Partition Type Guid", node, p, p + 15);
