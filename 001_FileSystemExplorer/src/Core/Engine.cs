@@ -571,8 +571,6 @@ namespace File_System_Explorer.Core
         /// <param name="pa">artifact we want to enumerate</param>
         private void EnumeratePartition(PartitionArtifact pa)
         {
-            DiskArtifact da = GetParentDisk(pa);
-
             switch (pa.PartitionType)
             {
                 case PartitionType.GptProtective:
@@ -1320,14 +1318,14 @@ namespace File_System_Explorer.Core
                 status.Name = "CHS Ending Cylinder (bits 7-6 of left byte are high bits)";
                 status.Parent = manager;
                 status.HighlightStart = 0x1be + i * 16 + 6;
-                status.HighlightEnd = status.HighlightStart + 1; ;
+                status.HighlightEnd = status.HighlightStart + 1;
                 _exploration.NewHelper(status);
 
                 status = new HelperItem();
                 status.Name = "LBA of first absolute sector in partition";
                 status.Parent = manager;
                 status.HighlightStart = 0x1be + i * 16 + 8;
-                status.HighlightEnd = status.HighlightStart + 3; ;
+                status.HighlightEnd = status.HighlightStart + 3;
                 _exploration.NewHelper(status);
 
                 status = new HelperItem();

@@ -104,7 +104,7 @@ namespace File_System_Explorer.Data
                     _database.WritePreferences( prefs );
                 }
 
-                var expCollection = _database.GetExplorations();
+                _database.GetExplorations();
             }
         }
 
