@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace File_System_Explorer
 {
@@ -123,8 +124,8 @@ namespace File_System_Explorer
 
             // The array is pinned so that its address stays fixed while the struct is marshalled
             // from the given offset; the offset plus 25 bytes must lie within the buffer.
-            System.Runtime.InteropServices.GCHandle gch = System.Runtime.InteropServices.GCHandle.Alloc(buffer, System.Runtime.InteropServices.GCHandleType.Pinned);
-            _ExtendedVblk Header = (_ExtendedVblk)System.Runtime.InteropServices.Marshal.PtrToStructure(System.Runtime.InteropServices.Marshal.UnsafeAddrOfPinnedArrayElement(buffer, (int)offset), typeof(_ExtendedVblk));
+            GCHandle gch = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            _ExtendedVblk Header = (_ExtendedVblk)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, (int)offset), typeof(_ExtendedVblk));
             gch.Free();
 
             // Builds the signature from the first four bytes of the header.
@@ -150,10 +151,10 @@ namespace File_System_Explorer
         /// <summary>
         /// Pack = 1 keeps the layout identical to the on-disk bytes: 4 + 4 + 4 + 2 + 2 = 16.
         /// </summary>
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1, Size = 16)]
+        [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 16)]
         private struct _VblkHeader
         {
-            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 4)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4)]
             public byte[] magic;
 
             public uint sequenceNumber;
@@ -166,7 +167,7 @@ namespace File_System_Explorer
         /// 16-byte header + 2 + 1 + 1 + 4 + 1 = 25 bytes, which requires VblkType to be a one-byte
         /// enum.
         /// </summary>
-        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Pack = 1, Size = 25)]
+        [StructLayout(LayoutKind.Sequential, Pack = 1, Size = 25)]
         private struct _ExtendedVblk
         {
             public _VblkHeader header;
