@@ -151,9 +151,9 @@ namespace File_System_Explorer.Data
             return _database.RemoveExplorationRecords( explorationName );
         }
 
-        public DiskInfo GetDiskRecord( Guid DatabaseReference, string ExplorationId )
+        public DiskInfo GetDiskRecord( Guid DatabaseReference, string explorationName )
         {
-            return _database.GetDiskRecord( DatabaseReference, ExplorationId );
+            return _database.GetDiskRecord( DatabaseReference, explorationName );
         }
 
         #endregion	Public_Methods

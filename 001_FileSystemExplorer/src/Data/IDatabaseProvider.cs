@@ -31,6 +31,6 @@ namespace File_System_Explorer.Data
 
         Boolean RemoveExplorationRecords( String explorationName );
 
-        DiskInfo GetDiskRecord( Guid DatabaseReference, string ExplorationId );
+        DiskInfo GetDiskRecord( Guid DatabaseReference, string explorationName );
     }
 }

@@ -510,12 +510,12 @@ namespace File_System_Explorer.Data
             return false;
         }
 
-        public DiskInfo GetDiskRecord( System.Guid DatabaseReference, string ExplorationId )
+        public DiskInfo GetDiskRecord( System.Guid DatabaseReference, string explorationName )
         {
             try
             {
                 // New database per exploration
-                var databaseName = ExplorationId.Replace( ' ', '_' );
+                var databaseName = explorationName.Replace( ' ', '_' );
 
                 // Silent test connection
                 _server.GetDatabaseNames();
