@@ -816,33 +816,33 @@ namespace File_System_Explorer {
                 throw new ArgumentException("Buffer is too small for a TOC block.", "buffer");
             }
             GCHandle h = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-            _TocBlock tco = (_TocBlock)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, 0), typeof(_TocBlock));
+            _TocBlock toc = (_TocBlock)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, 0), typeof(_TocBlock));
             h.Free();
             _signature = "";
-            foreach (Byte c in tco.magic) {
+            foreach (Byte c in toc.magic) {
                 _signature += (Char)c;
             }
 
             if (_signature == "TOCBLOCK") {
-                _checksum = Endian.ReverseUInt32(tco.checksum);
-                _updateSequenceNumber = Endian.ReverseUInt64(tco.updateSequenceNumber);
-                _configFlags = Endian.ReverseUInt16(tco.config.flags);
-                _logFlags = Endian.ReverseUInt16(tco.log.flags);
-                _configStart = Endian.ReverseUInt64(tco.config.start);
-                _logStart = Endian.ReverseUInt64(tco.log.start);
-                _configSize = Endian.ReverseUInt64(tco.config.size);
-                _logSize = Endian.ReverseUInt64(tco.log.size);
-                _configCopyNumber = Endian.ReverseUInt16(tco.config.copyNumber);
-                _logCopyNumber = Endian.ReverseUInt16(tco.log.copyNumber);
+                _checksum = Endian.ReverseUInt32(toc.checksum);
+                _updateSequenceNumber = Endian.ReverseUInt64(toc.updateSequenceNumber);
+                _configFlags = Endian.ReverseUInt16(toc.config.flags);
+                _logFlags = Endian.ReverseUInt16(toc.log.flags);
+                _configStart = Endian.ReverseUInt64(toc.config.start);
+                _logStart = Endian.ReverseUInt64(toc.log.start);
+                _configSize = Endian.ReverseUInt64(toc.config.size);
+                _logSize = Endian.ReverseUInt64(toc.log.size);
+                _configCopyNumber = Endian.ReverseUInt16(toc.config.copyNumber);
+                _logCopyNumber = Endian.ReverseUInt16(toc.log.copyNumber);
 
                 _configName = "";
-                foreach (Byte c in tco.config.name) {
+                foreach (Byte c in toc.config.name) {
                     if ((Char)c == '\0') break;
                     _configName += (Char)c;
                 }
 
                 _logName = "";
-                foreach (Byte c in tco.log.name) {
+                foreach (Byte c in toc.log.name) {
                     if ((Char)c == '\0') break;
                     _logName += (Char)c;
                 }
